@@ -52,7 +52,7 @@ namespace ExcelRescueChecker2
 
                 CheckFileType(filePath, results);
 
-                Type excelType = Type.GetTypeFromProgID("Excel.Application");
+                Type excelType = Type.GetType("Excel.Application, Excel") ?? Type.GetTypeFromProgID("Excel.Application");
                 if (excelType == null)
                 {
                     throw new Exception("Excel.Applicationを取得できませんでした。");

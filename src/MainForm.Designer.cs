@@ -262,6 +262,7 @@ namespace ExcelRescueChecker2
     this.dgvResults.RowTemplate.Height = 21;
     this.dgvResults.Size = new System.Drawing.Size(1326, 266);
     this.dgvResults.TabIndex = 17;
+    this.dgvResults.CellClick += new System.Windows.Forms.DataGridViewCellEventHandler(this.dgvResults_CellClick);
 
     this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
     this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
