@@ -121,9 +121,8 @@ namespace ExcelRescueChecker2.Tests
             string path = TestWorkbook.Xlsm(
                 new[] { "Declare Function GetActiveWindow Lib \"user32\" () As Long" },
                 p => p.Workbook.VbaProject.Protection.SetPassword("secret"));
-            DiagnosisSummary summary;
 
-            List<DiagnosisResult> results = TestWorkbook.Diagnose(path, out summary);
+            List<DiagnosisResult> results = TestWorkbook.Diagnose(path, out _);
 
             Assert.NotNull(Find(results, "注意", "VBA保護"));
             Assert.NotNull(Find(results, "注意", "解析制限"));
@@ -141,9 +140,8 @@ namespace ExcelRescueChecker2.Tests
                 refs.Add(new ExcelVbaReference { Name = "PresentLib", Libid = "*\\G{11111111-0000-0000-0000-000000000002}#1.0#0#" + present + "#Present" });
                 refs.Add(new ExcelVbaReferenceProject { Name = "OtherBook", Libid = "*\\C/nonexistent/Other.xlsm", LibIdRelative = "*\\COther.xlsm" });
             });
-            DiagnosisSummary summary;
 
-            DiagnosisResult broken = Find(TestWorkbook.Diagnose(path, out summary), "危険", "参照設定エラー");
+            DiagnosisResult broken = Find(TestWorkbook.Diagnose(path, out _), "危険", "参照設定エラー");
 
             Assert.Equal(new[] { "MissingLib", "OtherBook" }, broken.Location.Split(new[] { "\r\n", "\n" }, System.StringSplitOptions.None));
         }
@@ -156,9 +154,8 @@ namespace ExcelRescueChecker2.Tests
                 p.Workbook.Worksheets.Add("Hidden").Hidden = eWorkSheetHidden.Hidden;
                 p.Workbook.Worksheets.Add("VeryHidden").Hidden = eWorkSheetHidden.VeryHidden;
             });
-            DiagnosisSummary summary;
 
-            DiagnosisResult hidden = Find(TestWorkbook.Diagnose(path, out summary), "情報", "非表示シート");
+            DiagnosisResult hidden = Find(TestWorkbook.Diagnose(path, out _), "情報", "非表示シート");
 
             Assert.Equal(new[] { "Hidden", "VeryHidden" }, hidden.Location.Split(new[] { "\r\n", "\n" }, System.StringSplitOptions.None));
         }
@@ -187,9 +184,8 @@ namespace ExcelRescueChecker2.Tests
                     writer.Write("<?xml version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"?><Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/externalLinkPath\" Target=\"file:///C:\\Data\\Prices.xlsx\" TargetMode=\"External\"/></Relationships>");
                 }
             }
-            DiagnosisSummary summary;
 
-            DiagnosisResult link = Find(TestWorkbook.Diagnose(path, out summary), "注意", "外部リンク");
+            DiagnosisResult link = Find(TestWorkbook.Diagnose(path, out _), "注意", "外部リンク");
 
             Assert.Equal("C:\\Data\\Prices.xlsx", link.Location);
         }
@@ -199,9 +195,8 @@ namespace ExcelRescueChecker2.Tests
         {
             string path = TestWorkbook.NewPath(".xls");
             File.WriteAllBytes(path, new byte[] { 0xD0, 0xCF, 0x11, 0xE0, 0xA1, 0xB1, 0x1A, 0xE1, 0, 0, 0, 0 });
-            DiagnosisSummary summary;
 
-            List<DiagnosisResult> results = TestWorkbook.Diagnose(path, out summary);
+            List<DiagnosisResult> results = TestWorkbook.Diagnose(path, out _);
 
             Assert.NotNull(Find(results, "注意", "旧Excel形式"));
             Assert.NotNull(Find(results, "危険", "エラー"));
@@ -214,7 +209,7 @@ namespace ExcelRescueChecker2.Tests
             List<DiagnosisResult> results = TestWorkbook.Diagnose("Shell \"a.exe\"", "Shell \"b.exe\"");
 
             DiagnosisResult shell = Assert.Single(results, r => r.Type == "外部プログラム実行");
-            Assert.Equal("Module1\r\nModule2".Replace("\r\n", System.Environment.NewLine), shell.Location);
+            Assert.Equal("Module1" + System.Environment.NewLine + "Module2", shell.Location);
             Assert.Contains("・", shell.Message);
         }
 

@@ -57,8 +57,7 @@ namespace ExcelRescueChecker2.Tests
 
         public static List<DiagnosisResult> Diagnose(params string[] codes)
         {
-            DiagnosisSummary summary;
-            return Diagnose(Xlsm(codes), out summary);
+            return Diagnose(Xlsm(codes), out _);
         }
     }
 }
