@@ -591,7 +591,7 @@ namespace ExcelRescueChecker2
                 // Tick API
                 //
 
-                if (isTickApi)
+                if (isTickApi && hasPtrSafe)
                 {
                     results.Add(
                         new DiagnosisResult

@@ -59,6 +59,7 @@ namespace ExcelRescueChecker2.Tests
         [InlineData("Declare Function GetActiveWindow Lib \"user32\" () As Long", "危険", "Windows API", 35)]
         [InlineData("Private Declare PtrSafe Function FindWindow Lib \"user32\" _\r\n    (ByVal cls As String, ByVal hWnd As Long) As LongPtr", "危険", "APIハンドル処理", 40)]
         [InlineData("Declare PtrSafe Function GetForegroundWindow Lib \"user32\" () As Long", "危険", "APIハンドル処理", 40)]
+        [InlineData("Declare Function GetTickCount Lib \"kernel32\" () As Long", "危険", "Windows API", 35)]
         [InlineData("Declare PtrSafe Function GetTickCount Lib \"kernel32\" () As Long", "注意", "Windows API", 5)]
         [InlineData("Declare PtrSafe Function GetDC Lib \"user32\" (ByVal hwnd As LongPtr) As LongPtr", "注意", "Windows API", 10)]
         [InlineData("Public Declare PtrSafe Sub Sleep Lib \"kernel32\" (ByVal ms As Long)", "注意", "Windows API", 10)]
