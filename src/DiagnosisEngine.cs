@@ -61,6 +61,8 @@ namespace ExcelRescueChecker2
                 excelInstance = Activator.CreateInstance(excelType);
                 excelInstance.Visible = false;
                 excelInstance.DisplayAlerts = false;
+                // msoAutomationSecurityForceDisable: the checked file's macros and open events do not run.
+                excelInstance.AutomationSecurity = 3;
 
                 results.Add(new DiagnosisResult
                 {
@@ -1768,8 +1770,8 @@ namespace ExcelRescueChecker2
             {
         @"[A-Z]:\\",
         @"\\\\",
-        "C:",
-        "D:"
+        @"\bC:",
+        @"\bD:"
     };
 
             foreach (string pattern in pathPatterns)

@@ -101,8 +101,8 @@ namespace ExcelRescueChecker2
     this.btnClear.BackColor = System.Drawing.SystemColors.Window;
     this.btnClear.Font = new System.Drawing.Font("Segoe UI", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
     this.btnClear.ForeColor = System.Drawing.Color.Black;
-    this.btnClear.Location = new System.Drawing.Point(1036, 49);
-    this.btnClear.Size = new System.Drawing.Size(0, 0);
+    this.btnClear.Location = new System.Drawing.Point(264, 125);
+    this.btnClear.Size = new System.Drawing.Size(116, 45);
     this.btnClear.Name = "btnClear";
     this.btnClear.TabIndex = 4;
     this.btnClear.Text = "結果クリア";

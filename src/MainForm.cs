@@ -224,6 +224,7 @@ namespace ExcelRescueChecker2
             {
                 selectedFilePath = openFileDialog1.FileName;
                 lblFileName.Text = "選択ファイル：" + Path.GetFileName(selectedFilePath);
+                currentSummary = null;
             }
         }
 
@@ -645,35 +646,43 @@ namespace ExcelRescueChecker2
             // Encoding.UTF8 makes StreamWriter write a byte order mark first. This marks the
             // Japanese text as UTF-8 for programs that open the CSV. The false argument overwrites
             // an existing file.
-            using (StreamWriter sw = new StreamWriter(sfd.FileName, false, System.Text.Encoding.UTF8))
+            try
             {
-                sw.WriteLine("Excel Rescue Checker 診断結果");
-                sw.WriteLine(lblFileName.Text);
-                sw.WriteLine(lblSummary.Text);
-                sw.WriteLine(lblScore.Text);
-                sw.WriteLine(lblCount.Text);
-                sw.WriteLine(lblExcelVersion.Text);
-                sw.WriteLine(lblBitness.Text);
-                sw.WriteLine(lblOS.Text);
-                sw.WriteLine();
-
-                sw.WriteLine("重要度,分類,診断項目,内容,場所,対策");
-
-                foreach (DataGridViewRow row in dgvResults.Rows)
+                using (StreamWriter sw = new StreamWriter(sfd.FileName, false, System.Text.Encoding.UTF8))
                 {
-                    // No new-row placeholder exists while AllowUserToAddRows is false, so this
-                    // check only matters if that setting changes.
-                    if (row.IsNewRow) continue;
+                    sw.WriteLine("Excel Rescue Checker 診断結果");
+                    sw.WriteLine(lblFileName.Text);
+                    sw.WriteLine(lblSummary.Text);
+                    sw.WriteLine(lblScore.Text);
+                    sw.WriteLine(lblCount.Text);
+                    sw.WriteLine(lblExcelVersion.Text);
+                    sw.WriteLine(lblBitness.Text);
+                    sw.WriteLine(lblOS.Text);
+                    sw.WriteLine();
 
-                    sw.WriteLine(
-                        CsvValue(row.Cells[0].Value) + "," +
-                        CsvValue(row.Cells[1].Value) + "," +
-                        CsvValue(row.Cells[2].Value) + "," +
-                        CsvValue(row.Cells[3].Value) + "," +
-                        CsvValue(row.Cells[4].Value) + "," +
-                        CsvValue(row.Cells[5].Value)
-                    );
+                    sw.WriteLine("重要度,分類,診断項目,内容,場所,対策");
+
+                    foreach (DataGridViewRow row in dgvResults.Rows)
+                    {
+                        // No new-row placeholder exists while AllowUserToAddRows is false, so this
+                        // check only matters if that setting changes.
+                        if (row.IsNewRow) continue;
+
+                        sw.WriteLine(
+                            CsvValue(row.Cells[0].Value) + "," +
+                            CsvValue(row.Cells[1].Value) + "," +
+                            CsvValue(row.Cells[2].Value) + "," +
+                            CsvValue(row.Cells[3].Value) + "," +
+                            CsvValue(row.Cells[4].Value) + "," +
+                            CsvValue(row.Cells[5].Value)
+                        );
+                    }
                 }
+            }
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+            {
+                MessageBox.Show("診断結果を保存できませんでした。\n\n" + ex.Message, "保存エラー", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
             }
 
             MessageBox.Show("診断結果を保存しました。", "完了", MessageBoxButtons.OK, MessageBoxIcon.Information);

@@ -9,6 +9,7 @@ namespace Excel
     {
         public bool Visible { get; set; }
         public bool DisplayAlerts { get; set; }
+        public int AutomationSecurity { get; set; }
 
         public Workbooks Workbooks { get; } = new Workbooks();
 
