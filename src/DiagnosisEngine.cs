@@ -891,14 +891,7 @@ namespace ExcelRescueChecker2
                 // PtrSafeあり + ハンドル系API
                 //
 
-                bool useHandleApi = false;
-
                 if (isHandleApi)
-                {
-                    useHandleApi = true;
-                }
-
-                if (useHandleApi)
                 {
                     //
                     // ハンドルを扱うAPIだが
